@@ -86,7 +86,7 @@ namespace BraleTo.SharePoint.BlogRoll.Common
             args.AddParam(
                 "SortFieldDataType",
                 string.Empty,
-                (settings.SortFieldDataType == FieldDataType.Text || settings.SortFieldDataType == FieldDataType.NotSet ? "text" : "number"));
+                (settings.SortFieldDataType == FieldDataType.Text || settings.SortFieldDataType == FieldDataType.None ? "text" : "number"));
 
             //Add SortOrder
             args.AddParam("SortOrder", string.Empty, settings.SortOrder.ToString());
@@ -143,7 +143,7 @@ namespace BraleTo.SharePoint.BlogRoll.Common
             args.AddParam(
                 "SortFieldDataType",
                 string.Empty,
-                (settings.SortFieldDataType == FieldDataType.Text || settings.SortFieldDataType == FieldDataType.NotSet ? "text" : "number"));
+                (settings.SortFieldDataType == FieldDataType.Text || settings.SortFieldDataType == FieldDataType.None ? "text" : "number"));
 
             //Add SortOrder
             args.AddParam("SortOrder", string.Empty, settings.SortOrder.ToString());
