@@ -24,5 +24,23 @@ namespace BlogRoll.Tests
             Assert.Equal(status.LicenseLastVerifiedTime, readBack.LicenseLastVerifiedTime);
             Assert.Equal("Renew for $99 at the $hop", readBack.ErrorMessage);
         }
+
+        public static string[] StatusWithoutLicence()
+        {
+            ProductStatusInformation due = LicensingHelper.GetProductStatus(DateTime.MinValue, DateTime.MinValue);
+            ProductStatusInformation notDue = LicensingHelper.GetProductStatus(DateTime.Now, DateTime.MinValue);
+            return new[] { due.IsError.ToString(), due.ErrorMessage, (notDue == null).ToString() };
+        }
+
+        [Fact]
+        public void MissingLicenceIsAnErrorWithItsOwnMessageAndIsNotCheckedAgainWithinADay()
+        {
+            using (ExampleFarm farm = new ExampleFarm().WithResources())
+            {
+                string[] status = (string[])farm.InDomain(typeof(LicensingTests), nameof(StatusWithoutLicence));
+
+                Assert.Equal(new[] { "True", "No licence of Blog Roll was found. Please install a licence.", "True" }, status);
+            }
+        }
     }
 }

@@ -54,6 +54,7 @@ namespace BraleTo.SharePoint.BlogRoll.Common
                     Diagnostics.TraceProvider.RegisterTraceProvider();
                     Diagnostics.TraceProvider.WriteTrace(fe, typeof(LicensingHelper));
                     Diagnostics.TraceProvider.UnregisterTraceProvider();
+                    return productStatus;
                 }
                 catch (Exception e)
                 {
