@@ -99,6 +99,13 @@ namespace Microsoft.SharePoint.WebPartPages
         {
         }
 
+        /// <summary>Makes the child controls while the page initializes, before view state and post data are loaded.</summary>
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            EnsureChildControls();
+        }
+
         protected virtual void RenderToolPart(HtmlTextWriter output)
         {
         }
@@ -140,6 +147,7 @@ namespace Microsoft.SharePoint.WebPartPages
             if (Page.Request.QueryString["ToolPaneView"] == "2")
             {
                 SelectedWebPart = FindWebPart(Page);
+                EnsureChildControls();
                 Page.LoadComplete += delegate { if (Page.IsPostBack) ApplyChanges(); };
             }
         }
@@ -163,7 +171,6 @@ namespace Microsoft.SharePoint.WebPartPages
 
         private void ApplyChanges()
         {
-            EnsureChildControls();
             try
             {
                 foreach (ToolPart toolPart in Controls.OfType<ToolPart>())

@@ -24,15 +24,20 @@ namespace BlogRoll.Tests
                 Assert.Contains("value=\"Tech\" name=\"ToolPane$ctl00$txtCategoryFilters\"", page);
                 Assert.Contains("value=\"Team blog\" name=\"ToolPane$ctl00$txtFeedTitle\"", page);
 
-                farm.Post(ToolPaneUrl, page, "txtCategoryFilters=Tech;News", "ddlSortFields=title", "rblSortOrder=0", "txtPostCountLimit=5",
+                farm.Post(ToolPaneUrl, page, "txtCategoryFilters=Tech;News", "ddlSortFields=title", "txtPostCountLimit=5",
                     "txtSummaryCharCount=10", "txtAuthorPicSize=80", "chkCustomCss=on", "ctl02=/custom.xsl", "txtFeedTitle=Team news");
 
-                Assert.Equal(new[] { "Tech;News", "title", "Text", "Ascending", "5", "10", "80", "True", "/custom.xsl", "Team news" },
+                Assert.Equal(new[] { "Tech;News", "title", "Text", "Descending", "5", "10", "80", "True", "/custom.xsl", "Team news" },
                     new[] { "CategoryFilters", "SortField", "SortFieldDataType", "SortOrder", "PostCount", "SummaryCharacterCount", "PictureSize", "UseCustomXsl", "CustomXslUrl", "FeedTitle" }.Select(name => Saved(farm, name)));
+
                 XElement channel = XDocument.Parse(farm.Host("get", ExampleFarm.FeedUrl + ExampleFarm.WebPartId)).Root.Element("channel");
                 Assert.Equal("Team news", (string)channel.Element("title"));
-                Assert.Equal(new[] { "Old news", "Release 2.0 shipped", "Team outing", "Unit testing tips" }, channel.Elements("item").Select(item => (string)item.Element("title")));
-                Assert.Equal("Version 2.", (string)channel.Elements("item").ElementAt(1).Element("description"));
+                Assert.Equal(new[] { "Unit testing tips", "Team outing", "Release 2.0 shipped", "Old news" }, channel.Elements("item").Select(item => (string)item.Element("title")));
+                Assert.Equal("Version 2.", (string)channel.Elements("item").ElementAt(2).Element("description"));
+
+                farm.Post(ToolPaneUrl, farm.Host("get", ToolPaneUrl), "rblSortOrder=0");
+
+                Assert.Equal("Ascending", Saved(farm, "SortOrder"));
             }
         }
 
