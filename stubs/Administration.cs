@@ -133,11 +133,7 @@ namespace Microsoft.SharePoint.Administration
 
     public enum SPUrlZone
     {
-        Default,
-        Intranet,
-        Internet,
-        Custom,
-        Extranet
+        Default
     }
 
     public class SPIisSettings
@@ -160,9 +156,7 @@ namespace Microsoft.SharePoint.Administration
 
     public enum SPJobLockType
     {
-        None,
-        ContentDatabase,
-        Job
+        None
     }
 
     public abstract class SPSchedule

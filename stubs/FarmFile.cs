@@ -71,7 +71,7 @@ namespace Microsoft.SharePoint
 
         internal static void Save()
         {
-            Table("Setup").DataSet.AcceptChanges();
+            _data.AcceptChanges();
             _data.WriteXml(FilePath);
         }
     }

@@ -11,15 +11,12 @@ namespace Microsoft.Office.Server.Search.Query
 {
     public enum KeywordInclusion
     {
-        AllKeywords,
         AnyKeyword
     }
 
-    [Flags]
     public enum ResultType
     {
-        None = 0,
-        RelevantResults = 1
+        RelevantResults
     }
 
     public class FullTextSqlQuery : IDisposable

@@ -9,8 +9,6 @@ namespace BraleTo.SharePoint.Diagnostics
     /// </summary>
     public enum TraceSeverity
     {
-        Verbose,
-        Medium,
         High
     }
 
