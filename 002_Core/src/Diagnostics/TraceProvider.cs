@@ -17,14 +17,12 @@ namespace BraleTo.SharePoint.Diagnostics
     /// </summary>
     public static class TraceProvider
     {
-        private static int _registrations;
-
         /// <summary>
-        /// Registers the trace provider for the lines that follow.
+        /// Registers the trace provider: the lines that follow reach the trace listeners at once.
         /// </summary>
         public static void RegisterTraceProvider()
         {
-            _registrations++;
+            Trace.AutoFlush = true;
         }
 
         /// <summary>
@@ -32,8 +30,6 @@ namespace BraleTo.SharePoint.Diagnostics
         /// </summary>
         public static void UnregisterTraceProvider()
         {
-            if (_registrations > 0)
-                _registrations--;
             Trace.Flush();
         }
 
