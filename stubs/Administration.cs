@@ -63,7 +63,7 @@ namespace Microsoft.SharePoint.Administration
             get
             {
                 return new Collection<SPWebApplication>(FarmFile.Rows("SolutionDeployments", "SolutionId", _id)
-                    .Select(row => new SPWebApplication(FarmFile.Rows("WebApplications", "Id", row["WebApplicationId"]).First())).ToList());
+                    .Select(row => SPWebApplication.Load(row["WebApplicationId"])).ToList());
             }
         }
 
@@ -95,6 +95,12 @@ namespace Microsoft.SharePoint.Administration
         internal SPWebApplication(DataRow row)
         {
             _row = row;
+        }
+
+        /// <summary>The web application stored with that id.</summary>
+        internal static SPWebApplication Load(object id)
+        {
+            return new SPWebApplication(FarmFile.Rows("WebApplications", "Id", id).First());
         }
 
         internal Guid Id { get { return (Guid)_row["Id"]; } }
@@ -209,7 +215,7 @@ namespace Microsoft.SharePoint.Administration
             SPJobDefinition job = (SPJobDefinition)Activator.CreateInstance(Type.GetType((string)row["Type"], true));
             job.Name = (string)row["Name"];
             job.Title = row["Title"] as string;
-            job.WebApplication = new SPWebApplication(FarmFile.Rows("WebApplications", "Id", row["WebApplicationId"]).First());
+            job.WebApplication = SPWebApplication.Load(row["WebApplicationId"]);
             job.Schedule = new SPOneTimeSchedule((DateTime)row["Time"]);
             return job;
         }

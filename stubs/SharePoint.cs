@@ -54,7 +54,7 @@ namespace Microsoft.SharePoint
 
         public SPWebApplication WebApplication
         {
-            get { return new SPWebApplication(FarmFile.Rows("WebApplications", "Id", _row["WebApplicationId"]).First()); }
+            get { return SPWebApplication.Load(_row["WebApplicationId"]); }
         }
 
         public SPFeatureCollection Features

@@ -27,9 +27,15 @@ namespace Microsoft.SharePoint.WebPartPages
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
-            DataRow row = FarmFile.Rows("WebParts", "ControlId", ID).FirstOrDefault(r => string.Equals((string)r["Page"], Context.Request.FilePath, StringComparison.OrdinalIgnoreCase));
+            DataRow row = PageRow(Context.Request.FilePath, "ControlId", ID);
             if (row != null)
                 LoadProperties((Guid)row["StorageKey"]);
+        }
+
+        /// <summary>The farm file's row of a web part on that page whose column holds the value.</summary>
+        internal static DataRow PageRow(string page, string column, object value)
+        {
+            return FarmFile.Rows("WebParts", column, value).FirstOrDefault(row => string.Equals((string)row["Page"], page, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>The [Personalizable] properties declared below this class.</summary>
@@ -225,7 +231,7 @@ namespace Microsoft.SharePoint.WebPartPages
         {
             get
             {
-                DataRow row = FarmFile.Rows("WebParts", "StorageKey", storageKey).FirstOrDefault(r => string.Equals((string)r["Page"], _page, StringComparison.OrdinalIgnoreCase));
+                DataRow row = WebPart.PageRow(_page, "StorageKey", storageKey);
                 if (row == null)
                     return null;
                 WebPart webPart = (WebPart)Activator.CreateInstance(Type.GetType((string)row["Type"], true));
