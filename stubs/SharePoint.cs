@@ -112,7 +112,7 @@ namespace Microsoft.SharePoint
         public SPFile GetFile(string strUrl)
         {
             string path = Uri.IsWellFormedUriString(strUrl, UriKind.Absolute) ? new Uri(strUrl).AbsolutePath : "/" + strUrl.TrimStart('/');
-            return new SPFile(path, _site.WebApplication.IisSettings[SPUrlZone.Default].Path.FullName + path);
+            return new SPFile(path, _site.WebApplication.IisSettings[SPUrlZone.Default].Path.FullName + path, _site);
         }
 
         public void Update()
@@ -150,11 +150,13 @@ namespace Microsoft.SharePoint
     public class SPFile
     {
         private readonly string _physicalPath;
+        private readonly SPSite _site;
 
-        internal SPFile(string serverRelativeUrl, string physicalPath)
+        internal SPFile(string serverRelativeUrl, string physicalPath, SPSite site)
         {
             ServerRelativeUrl = serverRelativeUrl;
             _physicalPath = physicalPath;
+            _site = site;
         }
 
         internal string ServerRelativeUrl { get; private set; }
@@ -168,7 +170,7 @@ namespace Microsoft.SharePoint
 
         public SPLimitedWebPartManager GetLimitedWebPartManager(PersonalizationScope scope)
         {
-            return new SPLimitedWebPartManager(ServerRelativeUrl);
+            return new SPLimitedWebPartManager(ServerRelativeUrl, _site.OpenWeb());
         }
     }
 

@@ -205,10 +205,14 @@ namespace Microsoft.SharePoint.WebPartPages
     {
         private readonly string _page;
 
-        internal SPLimitedWebPartManager(string page)
+        internal SPLimitedWebPartManager(string page, SPWeb web)
         {
             _page = page;
+            Web = web;
         }
+
+        /// <summary>The page's web, opened for this manager: its caller disposes it.</summary>
+        public SPWeb Web { get; private set; }
 
         /// <summary>The page's web parts by storage key.</summary>
         public SPLimitedWebPartCollection WebParts { get { return new SPLimitedWebPartCollection(_page); } }

@@ -20,7 +20,7 @@ namespace BlogRoll.Tests
                 Assert.Contains("<span style='color:red;'>No licence of Blog Roll was found. Please install a licence.</span>", page);
                 Assert.Contains("The Blog Roll feature is not activated on this site.", page);
                 Assert.Contains("<link title=\"Team blog\" href=\"" + ExampleFarm.FeedUrl.Replace("&", "&amp;") + ExampleFarm.WebPartId + "\" type=\"application/rss+xml\" rel=\"alternate\" />", page);
-                Assert.Contains("<a href='" + ExampleFarm.FeedUrl.Replace("&", "&amp;") + ExampleFarm.WebPartId + "'><image src='_layouts/images/rss.gif'", page);
+                Assert.Contains("<a href='" + ExampleFarm.FeedUrl.Replace("&", "&amp;") + ExampleFarm.WebPartId + "'><image src='/_layouts/images/rss.gif'", page);
             }
         }
 
@@ -105,6 +105,7 @@ namespace BlogRoll.Tests
                 ShowSummary = limitAndShowAll,
                 ShowCategory = limitAndShowAll,
                 ShowWelcomePost = !limitAndShowAll,
+                SortOrder = limitAndShowAll ? SortOrder.Descending : SortOrder.Ascending,
                 CategoryFilters = categories
             };
             MethodInfo compose = typeof(SearchProcessor).GetMethod("ComposeFullTextQuery", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -125,6 +126,7 @@ namespace BlogRoll.Tests
                 Assert.StartsWith("SELECT title,path,author,publisheddate,numcomments FROM scope() WHERE ", plain);
                 Assert.DoesNotContain("title !=", plain);
                 Assert.DoesNotContain("postcategory=", plain);
+                Assert.EndsWith("ORDER BY publisheddate", plain.TrimEnd());
             }
         }
     }

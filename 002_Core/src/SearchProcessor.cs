@@ -381,7 +381,7 @@ namespace BraleTo.SharePoint.BlogRoll
             if (!string.IsNullOrEmpty(Settings.SortField))
             {
                 queryBuilder = queryBuilder.Append(" ORDER BY ").Append(Settings.SortField);
-                if (Settings.SortOrder != SortOrder.Unspecified)
+                if (Settings.SortOrder == SortOrder.Descending)
                 {
                     queryBuilder.Append(" DESC");
                 }

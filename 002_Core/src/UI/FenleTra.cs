@@ -68,6 +68,7 @@ namespace BraleTo.SharePoint.BlogRoll.UI
                     SPFile file = web.GetFile(page);
                     //get the web part manager instance for the file
                     using (SPLimitedWebPartManager manager = file.GetLimitedWebPartManager(PersonalizationScope.Shared))
+                    using (manager.Web)
                     {
                         //get the feed URL
                         string feedUrl = SPContext.Current.Site.Url + "/" + page;

@@ -30,7 +30,7 @@ namespace BraleTo.SharePoint.BlogRoll.UI
     {
         #region Constants
 
-        private const string FEED_IMG_PATH = "_layouts/images/rss.gif";
+        private const string FEED_IMG_PATH = "/_layouts/images/rss.gif";
         private const string FEED_PAGE_PATH = "_layouts/talrato/pages/fenletra.aspx";
 
         #endregion

@@ -221,7 +221,7 @@ namespace BraleTo.SharePoint.BlogRoll.Common
             string pageName = HttpContext.Current.Request.Url.LocalPath;
 
             // Removes site url from page name.
-            string currentPage = pageName.Replace(baseDir, string.Empty);
+            string currentPage = pageName.StartsWith(baseDir, StringComparison.Ordinal) ? pageName.Substring(baseDir.Length) : pageName;
 
             return currentPage;
         }

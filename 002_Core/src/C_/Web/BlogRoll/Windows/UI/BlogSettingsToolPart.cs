@@ -408,7 +408,7 @@ namespace BraleTo.SharePoint.BlogRoll.UI {
 
 
                 _txtCategoryFilters.Attributes.Add("onfocusin", "MSOPGrid_BuilderVisible(" + _edtCateforyFilters.ClientID + ")");
-                _txtCategoryFilters.Attributes.Add("ondeactivate", "MSOTlPn_prevBuilder=" + _edtSearchUrls.ClientID + ";");
+                _txtCategoryFilters.Attributes.Add("ondeactivate", "MSOTlPn_prevBuilder=" + _edtCateforyFilters.ClientID + ";");
                 _edtCateforyFilters.Attributes.Add("class", "ms-PropGridBuilderButton");
                 _edtCateforyFilters.Attributes.Add("onfocusout", "this.style.display='none';");
                 _edtCateforyFilters.Attributes.Add("onclick", "javascript:MSOPGrid_doBuilder('" + siteRelativeRoot +
