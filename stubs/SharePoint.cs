@@ -62,6 +62,9 @@ namespace Microsoft.SharePoint
             get { return new SPFeatureCollection(FarmFile.Rows("SiteFeatures", "SiteId", ID).Select(row => new SPFeature(this, (Guid)row["FeatureId"]))); }
         }
 
+        /// <summary>The site's top web, which the site owns.</summary>
+        public SPWeb RootWeb { get { return OpenWeb(); } }
+
         public SPWeb OpenWeb()
         {
             return new SPWeb(this, (Guid)_row["WebId"]);

@@ -35,11 +35,17 @@ namespace BlogRoll.Tests
         }
 
         [Fact]
-        public void FarmInstallerRefusesAWebApplicationWithoutTheSolution()
+        public void FarmInstallerFailsWhenItCannotScheduleItsJobAndRefusesAWebApplicationWithoutTheSolution()
         {
             using (ExampleFarm farm = new ExampleFarm())
             {
-                farm.Edit(root => root.Elements("SolutionDeployments").Remove());
+                farm.Edit(root => root.Add(new XElement("JobDefinitions", new XElement("Type", "Removed.TimerJob, Removed"), new XElement("Name", "removedJob"),
+                    new XElement("WebApplicationId", farm.Rows("WebApplications")[0]["Id"]), new XElement("Time", "2026-01-01T00:00:00"))));
+
+                Assert.Throws<InvalidOperationException>(() => farm.Host("activatefeature", "CcBlogRollFarmInstaller", "http://localhost"));
+                Assert.Empty(farm.Rows("SiteFeatures"));
+
+                farm.Edit(root => root.Elements("SolutionDeployments").Concat(root.Elements("JobDefinitions")).Remove());
 
                 InvalidOperationException refusal = Assert.Throws<InvalidOperationException>(() => farm.Host("activatefeature", "CcBlogRollFarmInstaller", "http://localhost"));
 

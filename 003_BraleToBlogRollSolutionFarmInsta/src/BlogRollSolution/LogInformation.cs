@@ -17,9 +17,10 @@ namespace BraleTo.SharePoint.BlogRollSolution
         {
             try
             {
-                StreamWriter streamWriter = new StreamWriter(GeneralConstants.FeatureLogFilePath, true);
-                streamWriter.WriteLine(streamWriter.NewLine + message + "_" + methodName + "_" + DateTime.Now);
-                streamWriter.Close();                
+                using (StreamWriter streamWriter = new StreamWriter(GeneralConstants.FeatureLogFilePath, true))
+                {
+                    streamWriter.WriteLine(streamWriter.NewLine + message + "_" + methodName + "_" + DateTime.Now);
+                }
             }
             catch
             {

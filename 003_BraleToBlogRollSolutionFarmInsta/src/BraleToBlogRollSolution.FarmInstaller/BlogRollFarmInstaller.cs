@@ -121,6 +121,7 @@ namespace BraleTo.SharePoint.BlogRollSolution.FarmInstaller
             catch (Exception exception)
             {
                 LogInformation.WriteLog("Exception : " + exception.ToString(), "InitialiseJobReset_BlogRollFarmInstaller");
+                throw;
             }
         }
 
@@ -155,6 +156,7 @@ namespace BraleTo.SharePoint.BlogRollSolution.FarmInstaller
             catch (Exception exception)
             {
                 LogInformation.WriteLog("Exception : " + exception.ToString(), "FeatureActivated_InitialiseJobUpdate_BlogRollFarmInstaller");
+                throw;
             }
         }
     }

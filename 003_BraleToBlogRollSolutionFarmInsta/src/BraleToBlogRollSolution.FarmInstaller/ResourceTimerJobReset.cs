@@ -60,6 +60,7 @@ namespace BraleTo.SharePoint.BlogRollSolution.FarmInstaller
             catch (Exception exception)
             {
                 LogInformation.WriteLog("Exception occured in Excute for Deleting Resources : " + exception.ToString(), "Excute");
+                throw;
             }
         }
     }

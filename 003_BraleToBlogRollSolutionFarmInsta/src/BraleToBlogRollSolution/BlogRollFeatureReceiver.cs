@@ -51,7 +51,7 @@ namespace BraleTo.SharePoint.BlogRollSolution
                     {
                        site.AllowUnsafeUpdates = true;
                        BlogRollFeatureReceiver.DeleteWebPartFromGallery(site);
-                       site.AllowUnsafeUpdates = true;
+                       site.AllowUnsafeUpdates = false;
                     }
                 }
             }
@@ -59,13 +59,6 @@ namespace BraleTo.SharePoint.BlogRollSolution
             {
                 LogInformation.WriteLog(exception.Message + exception.StackTrace, "FeatureDeActivated_BlogRollFeatureReceiver");
                 throw;
-            }
-            finally
-            {
-                if (site != null)
-                {
-                    site.Dispose();
-                }
             }
         }
 
@@ -93,7 +86,7 @@ namespace BraleTo.SharePoint.BlogRollSolution
         {
             try
             {
-                if (site != null && site.OpenWeb() != null)
+                if (site != null && site.RootWeb != null)
                 {
                     SPList catalogForWebParts = site.GetCatalog(SPListTemplateType.WebPartCatalog);
                     for (int count = catalogForWebParts.ItemCount - 1; count >= 0; count--)
