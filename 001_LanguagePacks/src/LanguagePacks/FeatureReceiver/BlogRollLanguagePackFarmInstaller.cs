@@ -113,6 +113,7 @@ namespace BraleTo.SharePoint.BlogRoll.LanguagePacks.nlNL
             catch (Exception ex)
             {
                 LogInformation.WriteLog("Exception : " + ex.ToString(), "InitialiseJobReset_PeopleDirectoryLanguagePackFarmInstaller");
+                throw;
             }
         }
 
@@ -146,6 +147,7 @@ namespace BraleTo.SharePoint.BlogRoll.LanguagePacks.nlNL
             catch (Exception ex)
             {
                 LogInformation.WriteLog("Exception : " + ex.ToString(), "FeatureActivated_InitialiseJobUpdate_PeopleDirectoryLanguagePackFarmInstaller");
+                throw;
             }
         }
     }

@@ -76,6 +76,7 @@ namespace BraleTo.SharePoint.BlogRoll.LanguagePacks.nlNL.TimerJobs
             catch (Exception ex)
             {
                 LogInformation.WriteLog("Exception occured in Excute for Deleting Resources : " + ex.ToString(), "Excute");
+                throw;
             }
         }
     }

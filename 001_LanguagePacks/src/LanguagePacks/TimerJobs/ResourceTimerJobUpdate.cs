@@ -76,6 +76,7 @@ namespace BraleTo.SharePoint.BlogRoll.LanguagePacks.nlNL.TimerJobs
             catch (Exception ex)
             {
                 LogInformation.WriteLog("Exception occured in Excute for Adding Resources : " + ex.ToString(), "Excute");
+                throw;
             }
         }
     }

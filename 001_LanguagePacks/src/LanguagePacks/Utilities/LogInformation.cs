@@ -17,9 +17,10 @@ namespace BraleTo.SharePoint.BlogRoll.LanguagePacks.nlNL.Utilities
         {
             try
             {
-                StreamWriter writer = new StreamWriter(Constants.FeatureLogFilePath, true);
-                writer.WriteLine(writer.NewLine + message + "_" + methodName + "_" + DateTime.Now); 
-                writer.Close();
+                using (StreamWriter writer = new StreamWriter(Constants.FeatureLogFilePath, true))
+                {
+                    writer.WriteLine(writer.NewLine + message + "_" + methodName + "_" + DateTime.Now);
+                }
             }
             catch { }
         }        
