@@ -63,24 +63,24 @@ namespace BraleTo.SharePoint.BlogRoll.Common
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods")]
         internal static string GetLocalizedString(string key)
         {
-           string localCreateText = string.Empty;
+           string localizedText = string.Empty;
 
             try
             {
-                localCreateText = (string)HttpContext.GetGlobalResourceObject("TalraToResources", key, CultureInfo.CurrentCulture);
+                localizedText = (string)HttpContext.GetGlobalResourceObject("TalraToResources", key, CultureInfo.CurrentCulture);
 
             }
             catch (Exception ex)
             {
-                localCreateText = string.Empty;
+                localizedText = string.Empty;
                 TraceProvider.RegisterTraceProvider();
                 TraceProvider.WriteTrace(ex, typeof(Utilities));
                 TraceProvider.UnregisterTraceProvider();
             }
 
-            if (localCreateText != null)
+            if (localizedText != null)
             {
-                return localCreateText;
+                return localizedText;
             }
             else
             {
@@ -98,24 +98,24 @@ namespace BraleTo.SharePoint.BlogRoll.Common
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods")]
         internal static string GetLocalizedString(string key, uint localeId)
         {
-            string localCreateText = string.Empty;
+            string localizedText = string.Empty;
             try
             {
                 CultureInfo c = new CultureInfo((int)localeId);
-                localCreateText = (string)HttpContext.GetGlobalResourceObject("TalraToResources", key, c);
+                localizedText = (string)HttpContext.GetGlobalResourceObject("TalraToResources", key, c);
 
             }
             catch (Exception ex)
             {
-                localCreateText = string.Empty;
+                localizedText = string.Empty;
                 TraceProvider.RegisterTraceProvider();
                 TraceProvider.WriteTrace(ex, typeof (Utilities));
                 TraceProvider.UnregisterTraceProvider();
             }
 
-            if (localCreateText != null)
+            if (localizedText != null)
             {
-                return localCreateText;
+                return localizedText;
             }
             else
             {

@@ -69,14 +69,14 @@ namespace BraleTo.SharePoint.BlogRoll
 		[SharePointPermission(SecurityAction.InheritanceDemand, ObjectModel = true)]
         public string ProcessFeed()
         {
-            string xlst = FileIO.ReadFileContent(Constants.RssWriterXsltRelativePath);
+            string xslt = FileIO.ReadFileContent(Constants.RssWriterXsltRelativePath);
             string transformedXml = string.Empty;
-            if (!string.IsNullOrEmpty(SearchResultXml) && !string.IsNullOrEmpty(xlst))
+            if (!string.IsNullOrEmpty(SearchResultXml) && !string.IsNullOrEmpty(xslt))
             {
                 //Create the parameters to be sent to the xslt
                 XsltArgumentList argList = CreateXsltArgumentList();
 
-                transformedXml = XsltTransformation.GetTransformedHtml(SearchResultXml, xlst, argList);
+                transformedXml = XsltTransformation.GetTransformedHtml(SearchResultXml, xslt, argList);
             }
 
             return transformedXml;

@@ -42,7 +42,7 @@ namespace BraleTo.SharePoint.BlogRoll.UI {
         TextBox _txtFeedTitle;
         TextBox _txtFeedDescription;
         HtmlButton _edtSearchUrls;
-        HtmlButton _edtCateforyFilters;
+        HtmlButton _edtCategoryFilters;
         TextBox _txtCSSUrl;
         Literal _message;
         BlogRollWebPart _wp;
@@ -69,9 +69,9 @@ namespace BraleTo.SharePoint.BlogRoll.UI {
                 _txtCategoryFilters.ID = "txtCategoryFilters";
                 Controls.Add(_txtCategoryFilters);
 
-                _edtCateforyFilters = new HtmlButton();
-                _edtCateforyFilters.InnerText = BUILDER_TEXT;
-                Controls.Add(_edtCateforyFilters);
+                _edtCategoryFilters = new HtmlButton();
+                _edtCategoryFilters.InnerText = BUILDER_TEXT;
+                Controls.Add(_edtCategoryFilters);
 
                 _ddlSortFields = new DropDownList();
                 _ddlSortFields.ID = "ddlSortFields";
@@ -270,13 +270,13 @@ namespace BraleTo.SharePoint.BlogRoll.UI {
                 settings.SortField = _ddlSortFields.SelectedValue;
                 settings.SortOrder = (Common.SortOrder)_rblSortOrder.SelectedIndex;
 
-                bool isDataTypeAvilable = false;
+                bool isDataTypeAvailable = false;
 
                 for (int i = 0; i < _arrSortFieldDisplayNames.Length; i++) {
                     if (_arrSortFields[i] == settings.SortField) {
                         if (i < _arrSortFieldsDataTypes.Length) {
                             settings.SortFieldDataType = (FieldDataType)Enum.Parse(typeof(FieldDataType), _arrSortFieldsDataTypes[i]);
-                            isDataTypeAvilable = true;
+                            isDataTypeAvailable = true;
                         }
                         else {
                             settings.SortFieldDataType = FieldDataType.Text;                            
@@ -284,7 +284,7 @@ namespace BraleTo.SharePoint.BlogRoll.UI {
                     }
                 }
 
-                if (!isDataTypeAvilable) {
+                if (!isDataTypeAvailable) {
                     settings.SortFieldDataType = FieldDataType.Text;   
                 }
 
@@ -407,11 +407,11 @@ namespace BraleTo.SharePoint.BlogRoll.UI {
                     "?culture=en-US', " + _txtSearchUrls.ClientID + ", 'dialogHeight:340px;dialogWidth:430px;help:no;status:no;resizable:yes')");
 
 
-                _txtCategoryFilters.Attributes.Add("onfocusin", "MSOPGrid_BuilderVisible(" + _edtCateforyFilters.ClientID + ")");
-                _txtCategoryFilters.Attributes.Add("ondeactivate", "MSOTlPn_prevBuilder=" + _edtCateforyFilters.ClientID + ";");
-                _edtCateforyFilters.Attributes.Add("class", "ms-PropGridBuilderButton");
-                _edtCateforyFilters.Attributes.Add("onfocusout", "this.style.display='none';");
-                _edtCateforyFilters.Attributes.Add("onclick", "javascript:MSOPGrid_doBuilder('" + siteRelativeRoot +
+                _txtCategoryFilters.Attributes.Add("onfocusin", "MSOPGrid_BuilderVisible(" + _edtCategoryFilters.ClientID + ")");
+                _txtCategoryFilters.Attributes.Add("ondeactivate", "MSOTlPn_prevBuilder=" + _edtCategoryFilters.ClientID + ";");
+                _edtCategoryFilters.Attributes.Add("class", "ms-PropGridBuilderButton");
+                _edtCategoryFilters.Attributes.Add("onfocusout", "this.style.display='none';");
+                _edtCategoryFilters.Attributes.Add("onclick", "javascript:MSOPGrid_doBuilder('" + siteRelativeRoot +
                     "?culture=en-US', " + _txtCategoryFilters.ClientID + ", 'dialogHeight:340px;dialogWidth:430px;help:no;status:no;resizable:yes')");
 
                 //JS support
@@ -464,7 +464,7 @@ namespace BraleTo.SharePoint.BlogRoll.UI {
                 output.Write("<table><tr><td>");
                 _txtCategoryFilters.RenderControl(output);
                 output.Write("</td><td>");
-                _edtCateforyFilters.RenderControl(output);
+                _edtCategoryFilters.RenderControl(output);
                 output.Write("</tr></table>");
                 output.Write("</td></tr><tr><td class='UserSectionTitle' style='padding-top:10'>");
                 //Presentation Options

@@ -47,11 +47,11 @@ namespace BraleTo.SharePoint.BlogRoll.LanguagePacks.nlNL.TimerJobs
                 LogInformation.WriteLog("entered excute method for Adding Resources to WebApplication : " + this.WebApplication.DisplayName, "Excute");
                 if (SPFarm.Local.Properties[Constants.TalraToSolutionId] != null)
                 {
-                    Guid peoplestoreId = new Guid(SPFarm.Local.Properties[Constants.TalraToSolutionId].ToString());
-                    SPSolution solutionPeopleStore = SPFarm.Local.Solutions[peoplestoreId];
-                    if (solutionPeopleStore != null && solutionPeopleStore.DeployedWebApplications != null && solutionPeopleStore.DeployedWebApplications.Count > 0)
+                    Guid solutionId = new Guid(SPFarm.Local.Properties[Constants.TalraToSolutionId].ToString());
+                    SPSolution solution = SPFarm.Local.Solutions[solutionId];
+                    if (solution != null && solution.DeployedWebApplications != null && solution.DeployedWebApplications.Count > 0)
                     {
-                        foreach (SPWebApplication webApplication in solutionPeopleStore.DeployedWebApplications)
+                        foreach (SPWebApplication webApplication in solution.DeployedWebApplications)
                         {
                             if (webApplication != null)
                             {
