@@ -380,7 +380,7 @@ namespace BraleTo.SharePoint.BlogRoll
 
             if (!string.IsNullOrEmpty(Settings.SortField))
             {
-                queryBuilder = queryBuilder.Append(" ORDER BY ").Append(Settings.SortField);
+                queryBuilder.Append(" ORDER BY ").Append(Settings.SortField);
                 if (Settings.SortOrder == SortOrder.Descending)
                 {
                     queryBuilder.Append(" DESC");
@@ -418,14 +418,12 @@ namespace BraleTo.SharePoint.BlogRoll
         /// <returns></returns>
         private static string GetContentTypeWhereClausePart(StringBuilder whereClause)
         {
-            SPSecurity.CodeToRunElevated elevatedAction = null;
-
             whereClause.Append(" (contenttype = '")
                            .Append(Utilities.GetLocalizedString("BlogRoll_PostContentTypeName", 1033u)).
                            Append("' ");
             try
             {
-                if (elevatedAction == null) elevatedAction = delegate
+                SPSecurity.RunWithElevatedPrivileges(delegate
                 {
                     SPSolution solution = SPFarm.Local.Solutions[new Guid(Constants.SolutionId)];
                     if (solution != null && solution.LanguagePacks != null && solution.LanguagePacks.Count > 0)
@@ -443,8 +441,7 @@ namespace BraleTo.SharePoint.BlogRoll
                             }
                         }
                     }
-                };
-                SPSecurity.RunWithElevatedPrivileges(elevatedAction);
+                });
 
             }
             catch (Exception exception)
@@ -466,14 +463,12 @@ namespace BraleTo.SharePoint.BlogRoll
         /// <returns></returns>
         private static string GetWelcomePostWhereClausePart(StringBuilder whereClause)
         {
-            SPSecurity.CodeToRunElevated elevatedAction = null;
-
             whereClause.Append(" (").Append(Constants.FieldNameTitle).Append(" != '")
                     .Append(Utilities.GetLocalizedString("Config_WelcomeBlogTitle", 1033u)).
                     Append("' ");
             try
             {
-                if (elevatedAction == null) elevatedAction = delegate
+                SPSecurity.RunWithElevatedPrivileges(delegate
                 {
                     SPSolution solution = SPFarm.Local.Solutions[new Guid(Constants.SolutionId)];
                     if (solution != null && solution.LanguagePacks != null && solution.LanguagePacks.Count > 0)
@@ -492,8 +487,7 @@ namespace BraleTo.SharePoint.BlogRoll
                             }
                         }
                     }
-                };
-                SPSecurity.RunWithElevatedPrivileges(elevatedAction);
+                });
 
             }
             catch (Exception exception)

@@ -390,8 +390,7 @@ namespace BraleTo.SharePoint.BlogRoll.UI {
                 string siteRelativeRoot = Utilities.FindRelativeUrlVarianceFromRoot();
 
                 //Name of query builder page
-                siteRelativeRoot = siteRelativeRoot.Replace('/', '/');
-                siteRelativeRoot += ("/_layouts/zoombldr.aspx");
+                siteRelativeRoot += "/_layouts/zoombldr.aspx";
 
                 ScriptLink link = new ScriptLink();
                 link.Language = "javascript";

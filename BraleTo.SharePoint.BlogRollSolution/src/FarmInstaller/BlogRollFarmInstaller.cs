@@ -36,8 +36,7 @@ namespace BraleTo.SharePoint.BlogRollSolution.FarmInstaller
                     }
                     else
                     {
-                        string solutionNotDeployedException = GeneralConstants.SolutionNotDeployedExceptionMessage;
-                        throw new InvalidOperationException(solutionNotDeployedException);
+                        throw new InvalidOperationException(GeneralConstants.SolutionNotDeployedExceptionMessage);
                     }
                 }
             }

@@ -30,7 +30,7 @@ namespace BraleTo.SharePoint.BlogRollSolution.FarmInstaller
                         Directory.CreateDirectory(appPath);
                     }
 
-                    string[] fileCollection = Directory.GetFiles(GeneralConstants.FeatureFolderPath + @"\CcBlogRollFarmInstaller\AppResources\TalraTo", "*.resx");
+                    string[] fileCollection = Directory.GetFiles(GeneralConstants.CustomAppResourceFolderPath, "*.resx");
 
                     foreach (string filePath in fileCollection)
                     {
